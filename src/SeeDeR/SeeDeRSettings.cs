@@ -1,0 +1,226 @@
+using System;
+using Microsoft.Win32;
+using System.Windows.Forms;
+using System.IO.Ports;
+using System.Runtime.InteropServices;
+
+namespace SeeDeR
+{
+    public class SeeDeRSettings : IDisposable
+    {
+        public RegistryKey m_seederSettings;
+        public uint m_centerFreq;
+        public uint m_tuningFreq;
+        public uint m_sampleRate;
+        public EnumDecodeMode m_decodeMode;
+        public string m_bookmarks;
+        public uint m_volume;
+        public uint m_ax25BaudRate;
+        public string m_ax25Modulation;
+        public uint m_ax25TrainingBits;
+        public bool m_useAGC;
+        public int m_gain;
+        public string m_visualizationQuality;
+
+        private void SaveSettings()
+        {
+            m_seederSettings.SetValue("CenterFrequency", (int)m_centerFreq);
+            m_seederSettings.SetValue("TuningFrequency", (int)m_tuningFreq);
+            m_seederSettings.SetValue("SampleRate", (int)m_sampleRate);
+            m_seederSettings.SetValue("DecodeMode", (int)m_decodeMode);
+            m_seederSettings.SetValue("Bookmarks", m_bookmarks);
+            m_seederSettings.SetValue("Volume", (int)m_volume);
+            m_seederSettings.SetValue("AX25BaudRate", (int)m_ax25BaudRate);
+            m_seederSettings.SetValue("AX25Modulation", m_ax25Modulation);
+            m_seederSettings.SetValue("AX25TrainingBits", (int)m_ax25TrainingBits);
+            int agcFlag;
+            if (!(m_useAGC))
+            {
+                agcFlag = 0;
+            }
+            else
+            {
+                agcFlag = 1;
+            }
+            int useAGC = agcFlag;
+            m_seederSettings.SetValue("UseAGC", useAGC);
+            m_seederSettings.SetValue("Gain", m_gain);
+            m_seederSettings.SetValue("VisualizationQuality", m_visualizationQuality);
+            m_seederSettings.Close();
+            return;
+        }
+        public uint CenterFrequency
+        {
+            get
+            {
+                return m_centerFreq;
+            }
+            set
+            {
+                m_centerFreq = value;
+                return;
+            }
+        }
+
+        public uint TuningFrequency
+        {
+            get
+            {
+                return m_tuningFreq;
+            }
+            set
+            {
+                m_tuningFreq = value;
+                return;
+            }
+        }
+
+        public uint SampleRate
+        {
+            get
+            {
+                return m_sampleRate;
+            }
+            set
+            {
+                m_sampleRate = value;
+                return;
+            }
+        }
+
+        public EnumDecodeMode DecodeMode
+        {
+            get
+            {
+                return m_decodeMode;
+            }
+            set
+            {
+                m_decodeMode = value;
+                return;
+            }
+        }
+
+        public string Bookmarks
+        {
+            get
+            {
+                return m_bookmarks;
+            }
+            set
+            {
+                m_bookmarks = value;
+                return;
+            }
+        }
+
+        public uint Volume
+        {
+            get
+            {
+                return m_volume;
+            }
+            set
+            {
+                m_volume = value;
+                return;
+            }
+        }
+
+        public uint AX25BaudRate
+        {
+            get
+            {
+                return m_ax25BaudRate;
+            }
+            set
+            {
+                m_ax25BaudRate = value;
+                return;
+            }
+        }
+
+        public string AX25Modulation
+        {
+            get
+            {
+                return m_ax25Modulation;
+            }
+            set
+            {
+                m_ax25Modulation = value;
+                return;
+            }
+        }
+
+        public uint AX25TrainingBits
+        {
+            get
+            {
+                return m_ax25TrainingBits;
+            }
+            set
+            {
+                m_ax25TrainingBits = value;
+                return;
+            }
+        }
+
+        public bool UseAGC
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return m_useAGC;
+            }
+            [param: MarshalAs(UnmanagedType.U1)]
+            set
+            {
+                m_useAGC = value;
+                return;
+            }
+        }
+
+        public int Gain
+        {
+            get
+            {
+                return m_gain;
+            }
+            set
+            {
+                m_gain = value;
+                return;
+            }
+        }
+
+        public string VisualizationQuality
+        {
+            get
+            {
+                return m_visualizationQuality;
+            }
+            set
+            {
+                m_visualizationQuality = value;
+                return;
+            }
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                SaveSettings();
+            }
+            return;
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+            return;
+        }
+    }
+}
