@@ -22,6 +22,23 @@ namespace SeeDeR
         public int m_gain;
         public string m_visualizationQuality;
 
+        public SeeDeRSettings()
+        {
+            m_seederSettings = Registry.CurrentUser.CreateSubKey("Software\\SeeDeR");
+            m_centerFreq = (uint)(int)m_seederSettings.GetValue("CenterFrequency", 0);
+            m_tuningFreq = (uint)(int)m_seederSettings.GetValue("TuningFrequency", 0);
+            m_sampleRate = (uint)(int)m_seederSettings.GetValue("SampleRate", 2048000);
+            m_decodeMode = (EnumDecodeMode)(int)m_seederSettings.GetValue("DecodeMode", (int)EnumDecodeMode.DECODE_NONE);
+            m_bookmarks = (string)m_seederSettings.GetValue("Bookmarks", "");
+            m_volume = (uint)(int)m_seederSettings.GetValue("Volume", 10);
+            m_ax25BaudRate = (uint)(int)m_seederSettings.GetValue("AX25BaudRate", 57600);
+            m_ax25Modulation = (string)m_seederSettings.GetValue("AX25Modulation", "BPSK");
+            m_ax25TrainingBits = (uint)(int)m_seederSettings.GetValue("AX25TrainingBits", 64);
+            m_useAGC = (int)m_seederSettings.GetValue("UseAGC", 1) != 0;
+            m_gain = (int)m_seederSettings.GetValue("Gain", 4);
+            m_visualizationQuality = (string)m_seederSettings.GetValue("VisualizationQuality", "Low");
+        }
+
         private void SaveSettings()
         {
             m_seederSettings.SetValue("CenterFrequency", (int)m_centerFreq);

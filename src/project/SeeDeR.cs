@@ -920,6 +920,37 @@ namespace SeeDeR
             Module1.ComputeSubtitleText();
         }
 
+        private unsafe void SeeDeRForm_Load(object sender, EventArgs e)
+        {
+            m_settings = new SeeDeRSettings();
+            Module1.StartSDR(this, spectrumDisplay, waterfallDisplay, m_iqFilename);
+            m_bookmarkManager = new BookmarkManager(this, comboBoxBookmarks, m_settings.m_bookmarks);
+            m_imageViewerForm = new ImageViewerForm();
+
+            trackBarHistoryBufferSize_Scroll(this, EventArgs.Empty);
+            setCenterFrequency(this, m_settings.m_centerFreq);
+            setCenterFrequency(null, m_settings.m_centerFreq);
+            setTuningFrequency(this, m_settings.m_tuningFreq);
+            setTuningFrequency(null, m_settings.m_tuningFreq);
+            setSampleRate(this, m_settings.m_sampleRate);
+            setSampleRate(null, m_settings.m_sampleRate);
+            setUseAGC(this, m_settings.m_useAGC);
+            setUseAGC(null, m_settings.m_useAGC);
+            trackBarGain.Value = m_settings.m_gain;
+            trackBarGain_Scroll(this, EventArgs.Empty);
+            trackBarVolume.Value = (int)m_settings.m_volume;
+            trackBarVolume_Scroll(this, EventArgs.Empty);
+            comboBoxVisualizationQuality.SelectedItem = m_settings.m_visualizationQuality;
+            setAX25BitRate(null, m_settings.m_ax25BaudRate);
+            setAX25Modulation(null, m_settings.m_ax25Modulation);
+            trackBarAX25TrainingBits.Value = (int)m_settings.m_ax25TrainingBits;
+            trackBarAX25TrainingBits_ValueChanged(this, EventArgs.Empty);
+            RadioButton[] decodeModeButtons = { radioButtonNone, radioButtonWFM, radioButtonNFM, radioButtonAX25, radioButtonPaging };
+            decodeModeButtons[(int)m_settings.m_decodeMode].Checked = true;
+
+            m_stateTimer = new System.Threading.Timer(TimerCallback, null, 1000, 1000);
+        }
+
         private unsafe void setUseAGC(object source, bool useAGC)
         {
             if (source == this)
@@ -1217,6 +1248,39 @@ namespace SeeDeR
             AX25Decoder* ax25_decoder = &Module1.g_sdr->ax25Decoder;
             ax25_decoder->bauddesired = (int)m_settings.m_ax25BaudRate;
             ax25_decoder->newsettings = 1;
+        }
+
+        unsafe private void comboBoxAX25Modulation_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            m_settings.m_ax25Modulation = comboBoxAX25Modulation.SelectedItem.ToString();
+            AX25Decoder* ax25_decoder = &Module1.g_sdr->ax25Decoder;
+            ax25_decoder->modulationdesired = (m_settings.m_ax25Modulation == "BPSK") ? 1 : 0;
+            ax25_decoder->newsettings = 1;
+        }
+
+        unsafe private void trackBarAX25TrainingBits_ValueChanged(object sender, EventArgs e)
+        {
+            m_settings.m_ax25TrainingBits = (uint)trackBarAX25TrainingBits.Value;
+            labelAX25TrainingBits.Text = string.Format("Training length:\r\n{0} bits", trackBarAX25TrainingBits.Value);
+            AX25Decoder* ax25_decoder = &Module1.g_sdr->ax25Decoder;
+            ax25_decoder->trainingbitsdesired = (int)m_settings.m_ax25TrainingBits;
+            ax25_decoder->newsettings = 1;
+        }
+
+        unsafe private void trackBarHistoryBufferSize_Scroll(object sender, EventArgs e)
+        {
+            labelHistoryBufferSize.Text = string.Format("{0} MB", trackBarHistoryBufferSize.Value);
+            Module1.g_sdr->historySize = trackBarHistoryBufferSize.Value;
+        }
+
+        private void button1_Click(object sender, EventArgs e)
+        {
+            SaveFileDialog dialog = new SaveFileDialog();
+            dialog.Filter = "IQ capture (*.iq)|*.iq|All files (*.*)|*.*";
+            if (dialog.ShowDialog(this) == DialogResult.OK)
+            {
+                Module1.SaveHistory(dialog.FileName);
+            }
         }
 
         private void checkBox1_CheckedChanged(object sender, EventArgs e)
