@@ -52,7 +52,7 @@ internal static unsafe class Module1
     static WaterfallDisplay g_waterfallDisplay;
     static Thread g_worker;
     static FileStream g_file;
-    static Stopwatch g_rateClock = Stopwatch.StartNew();
+    static Stopwatch g_rateClock;
     static object g_historyLock = new object();
     static byte[] g_history = new byte[0];
     static int g_historyPosition;
@@ -74,6 +74,7 @@ internal static unsafe class Module1
     public static void StartSDR(SeeDeRForm form, SpectrumDisplay spectrumDisplay, WaterfallDisplay waterfallDisplay, string iqFilename)
     {
         g_sdr = (SDR*)Marshal.AllocHGlobal(sizeof(SDR));
+        g_rateClock = Stopwatch.StartNew();
         *g_sdr = new SDR();
         g_form = form;
         g_spectrumDisplay = spectrumDisplay;

@@ -1182,6 +1182,7 @@ namespace SeeDeR
 
         public unsafe void SeeDeRForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            m_stateTimer.Dispose();
             Module1.ShutdownSDR(Module1.g_sdr);
         }
 
