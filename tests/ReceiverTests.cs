@@ -23,6 +23,11 @@ namespace SeeDeR.Tests
             SeeDeRSettings settings = new SeeDeRSettings();
             configure(settings);
             settings.Dispose();
+            return show(capture);
+        }
+
+        static SeeDeRForm show(string capture)
+        {
             SeeDeRForm form = new SeeDeRForm();
             typeof(SeeDeRForm).GetField("m_iqFilename", ANY).SetValue(form, capture);
             form.Show();
@@ -210,8 +215,8 @@ namespace SeeDeR.Tests
             waitFor(() => panel.Height == height && below.Top == belowTop, 5);
             form.Close();
 
-            form = new SeeDeRForm();
-            form.Show();
+            form = show(null);
+            Assert.Contains("No RTL-SDR device was found", messages(form));
             Assert.Equal(30, field<TrackBar>(form, "trackBarVolume").Value);
             Assert.Equal("1.024 MS/s", field<ComboBox>(form, "comboBoxSampleRate").SelectedItem);
             Assert.False(field<CheckBox>(form, "checkBoxUseAGC").Checked);
