@@ -79,6 +79,8 @@ internal static unsafe class Module1
         g_form = form;
         g_spectrumDisplay = spectrumDisplay;
         g_waterfallDisplay = waterfallDisplay;
+        g_file = null;
+        g_worker = null;
         IOSource* io = &g_sdr->ioSource;
         if (iqFilename != null)
         {
