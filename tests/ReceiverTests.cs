@@ -123,6 +123,8 @@ namespace SeeDeR.Tests
         public void PagingDecodesPocsagAtEachRateAndPolarity()
         {
             bool[] alpha = Capture.pocsag(1234567, 3, "HELLO WORLD"), numeric = Capture.pocsag(42, 0, "0123");
+            // a message codeword heard before any address, as when sync comes mid-message, belongs to no page
+            Array.Copy(Capture.pocsag(0, 0, "99999"), 576 + 64, numeric, 576 + 32 + 3 * 32, 32);
             string capture = new Capture(1024000, 5.3).fm(100000, t => 4500 * (Capture.level(alpha, (t - 0.2) * 1200)
                 - Capture.level(numeric, (t - 1.8) * 512))).write("pages.iq");
             string text = runToEnd(capture, s => { s.m_sampleRate = 1024000; s.m_centerFreq = 100000000; s.m_tuningFreq = 100100000; s.m_decodeMode = EnumDecodeMode.DECODE_POCSAG; });
@@ -193,11 +195,13 @@ namespace SeeDeR.Tests
             field<RadioButton>(form, "radioButtonNFM").Checked = true;
             field<TrackBar>(form, "trackBarAX25TrainingBits").Value = 128;
             addBookmark(form, 145000000, 145800000, "9600", "2FSK", "ISS, downlink");
+            field<RadioButton>(form, "radioButtonWFM").Checked = true;
             addBookmark(form, 100000000, 100300000, "1200", "BPSK", "Broadcast");
             ComboBox bookmarks = field<ComboBox>(form, "comboBoxBookmarks");
             bookmarks.SelectedIndex = 0;
             Assert.Equal(145800000m, field<NumericUpDown>(form, "numericUpDownFreq").Value);
             Assert.Equal("2FSK", field<ComboBox>(form, "comboBoxAX25Modulation").SelectedItem);
+            Assert.True(field<RadioButton>(form, "radioButtonNFM").Checked);
             bookmarks.SelectedIndex = -1;
             field<Button>(form, "buttonRemoveBookmark").PerformClick();
             Assert.Equal(2, bookmarks.Items.Count);
@@ -220,7 +224,7 @@ namespace SeeDeR.Tests
             Assert.Equal(30, field<TrackBar>(form, "trackBarVolume").Value);
             Assert.Equal("1.024 MS/s", field<ComboBox>(form, "comboBoxSampleRate").SelectedItem);
             Assert.False(field<CheckBox>(form, "checkBoxUseAGC").Checked);
-            Assert.True(field<RadioButton>(form, "radioButtonNFM").Checked);
+            Assert.True(field<RadioButton>(form, "radioButtonWFM").Checked);
             Assert.Equal("Training length:\r\n128 bits", field<Label>(form, "labelAX25TrainingBits").Text);
             field<ComboBox>(form, "comboBoxBookmarks").SelectedIndex = 0;
             Assert.Equal(145000000m, field<NumericUpDown>(form, "numericUpDownCenterFreq").Value);

@@ -75,6 +75,7 @@ namespace SeeDeR
                 return;
             m_tuning.setCenterFrequency(this, bookmark.centerFrequency);
             m_tuning.setTuningFrequency(this, bookmark.tuningFrequency);
+            m_tuning.setDecodeMode(this, bookmark.decodeMode);
             m_tuning.setAX25BitRate(this, bookmark.ax25BitRate);
             m_tuning.setAX25Modulation(this, bookmark.ax25Modulation);
         }

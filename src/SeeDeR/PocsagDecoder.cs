@@ -77,7 +77,7 @@ namespace SeeDeR
                 m_address = ((word >> 13) & 0x3FFFF) << 3 | (uint)(m_codeword / 2);
                 m_function = (word >> 11) & 3;
             }
-            else
+            else if (m_addressed)
             {
                 for (int k = 30; k > 10; k--)
                     m_data.Add(((word >> k) & 1) != 0);

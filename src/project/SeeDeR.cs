@@ -17,6 +17,7 @@ namespace SeeDeR
         void setTuningFrequency(object source, uint freq);
         void setAX25BitRate(object source, uint ax25BitRate);
         void setAX25Modulation(object source, string ax25Modulation);
+        void setDecodeMode(object source, EnumDecodeMode decodeMode);
     };
 
     public partial class SeeDeRForm : Form, TuningInterface
@@ -945,8 +946,7 @@ namespace SeeDeR
             setAX25Modulation(null, m_settings.m_ax25Modulation);
             trackBarAX25TrainingBits.Value = (int)m_settings.m_ax25TrainingBits;
             trackBarAX25TrainingBits_ValueChanged(this, EventArgs.Empty);
-            RadioButton[] decodeModeButtons = { radioButtonNone, radioButtonWFM, radioButtonNFM, radioButtonAX25, radioButtonPaging };
-            decodeModeButtons[(int)m_settings.m_decodeMode].Checked = true;
+            setDecodeMode(null, m_settings.m_decodeMode);
 
             m_stateTimer = new System.Threading.Timer(TimerCallback, null, 1000, 1000);
         }
@@ -1143,6 +1143,12 @@ namespace SeeDeR
 			{
 				return EnumDecodeMode.DECODE_NONE;
 			}
+        }
+
+        public virtual void setDecodeMode(object source, EnumDecodeMode decodeMode)
+        {
+            RadioButton[] decodeModeButtons = { radioButtonNone, radioButtonWFM, radioButtonNFM, radioButtonAX25, radioButtonPaging };
+            decodeModeButtons[(int)decodeMode].Checked = true;
         }
 
 		private Label label6;
