@@ -83,7 +83,7 @@ namespace SeeDeR.Tests
 
             waitFor(() => messages(form).Contains("End of the capture file"), 10);
             string history = Path.GetFullPath("history.iq");
-            typeof(SeeDeRForm).Assembly.GetType("Module1").GetMethod("SaveHistory", ANY).Invoke(null, new object[] { history });
+            typeof(SeeDeRForm).Assembly.GetType("SDREngine").GetMethod("SaveHistory", ANY).Invoke(null, new object[] { history });
             form.Close();
             byte[] read = File.ReadAllBytes(capture), saved = File.ReadAllBytes(history);
             Assert.Equal(read.Skip(read.Length - (4 << 20)), saved);

@@ -10,13 +10,13 @@ namespace NativeInterop
         {
             *(int*)((IntPtr)destination + 16) = 0;
             *(int*)((IntPtr)destination + 20) = 0;
-            Module1.yq(destination, false, 0);
-            Module1.yn(destination, source, 0, (uint)0xffffffff);
+            SDREngine.TidyString(destination, false, 0);
+            SDREngine.AssignString(destination, source, 0, (uint)0xffffffff);
         }
 
         public static unsafe void Release(NativeBuffer* buffer)
         {
-            Module1.yq(buffer, true, 0);
+            SDREngine.TidyString(buffer, true, 0);
         }
 
     }

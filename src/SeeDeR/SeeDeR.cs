@@ -918,13 +918,13 @@ namespace SeeDeR
 
         private void TimerCallback(Object state)
         {
-            Module1.ComputeSubtitleText();
+            SDREngine.ComputeSubtitleText();
         }
 
         private unsafe void SeeDeRForm_Load(object sender, EventArgs e)
         {
             m_settings = new SeeDeRSettings();
-            Module1.StartSDR(this, spectrumDisplay, waterfallDisplay, m_iqFilename);
+            SDREngine.StartSDR(this, spectrumDisplay, waterfallDisplay, m_iqFilename);
             m_bookmarkManager = new BookmarkManager(this, comboBoxBookmarks, m_settings.m_bookmarks);
             m_imageViewerForm = new ImageViewerForm();
 
@@ -956,7 +956,7 @@ namespace SeeDeR
             if (source == this)
             {
                 m_settings.m_useAGC = useAGC;
-                Module1.SetIOSourceUseAGC(&Module1.g_sdr->ioSource, m_settings.m_useAGC);
+                SDREngine.SetIOSourceUseAGC(&SDREngine.g_sdr->ioSource, m_settings.m_useAGC);
             }
             else
             {
@@ -969,7 +969,7 @@ namespace SeeDeR
             if (source == this)
             {
                 m_settings.m_sampleRate = rate;
-                Module1.SetIOSourceSampleRate(&Module1.g_sdr->ioSource, rate);
+                SDREngine.SetIOSourceSampleRate(&SDREngine.g_sdr->ioSource, rate);
                 spectrumDisplay.setSpectrumWidth(rate);
                 waterfallDisplay.setSpectrumWidth(rate);
             }
@@ -1094,7 +1094,7 @@ namespace SeeDeR
             if (source == this)
             {
                 m_settings.m_centerFreq = freq;
-                Module1.SetIOSourceCenterFrequency(&Module1.g_sdr->ioSource, freq);
+                SDREngine.SetIOSourceCenterFrequency(&SDREngine.g_sdr->ioSource, freq);
                 spectrumDisplay.setCenterFrequency(freq);
                 waterfallDisplay.setCenterFrequency(freq);
             }
@@ -1110,7 +1110,7 @@ namespace SeeDeR
 			if (source == this)
 			{
 				m_settings.m_tuningFreq = freq;
-                Module1.SetSDRTuningFrequency(Module1.g_sdr, freq);
+                SDREngine.SetSDRTuningFrequency(SDREngine.g_sdr, freq);
 				spectrumDisplay.setTuningFrequency(freq);
 				waterfallDisplay.setTuningFrequency(freq);
 			}
@@ -1176,7 +1176,7 @@ namespace SeeDeR
             value = (uint)trackBarVolume.Value;
             m_settings.m_volume = value;
             float sfloat = trackBarVolume.Value * 0.01f;
-            Module1.g_sdr->volume = sfloat;
+            SDREngine.g_sdr->volume = sfloat;
 
             labelVolumeText.Text = string.Format("Volume ({0}%):", trackBarVolume.Value);
         }
@@ -1189,7 +1189,7 @@ namespace SeeDeR
         public unsafe void SeeDeRForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             m_stateTimer.Dispose();
-            Module1.ShutdownSDR(Module1.g_sdr);
+            SDREngine.ShutdownSDR(SDREngine.g_sdr);
         }
 
         public unsafe void radioButtonDemodulation_CheckedChanged(object sender, EventArgs e)
@@ -1200,27 +1200,27 @@ namespace SeeDeR
 				if (radiobutton_sender == radioButtonWFM)
 				{
 					m_settings.m_decodeMode = EnumDecodeMode.DECODE_WFM;
-                    Module1.SetDecodeModeWFM(Module1.g_sdr);
+                    SDREngine.SetDecodeModeWFM(SDREngine.g_sdr);
 				}
 				else if (radiobutton_sender == radioButtonNFM)
 				{
 					m_settings.m_decodeMode = EnumDecodeMode.DECODE_NFM;
-                    Module1.SetDecodeModeNFM(Module1.g_sdr);
+                    SDREngine.SetDecodeModeNFM(SDREngine.g_sdr);
 				}
 				else if (radiobutton_sender == radioButtonPaging)
 				{
 					m_settings.m_decodeMode = EnumDecodeMode.DECODE_POCSAG;
-                    Module1.SetDecodeModePOCSAG(Module1.g_sdr);
+                    SDREngine.SetDecodeModePOCSAG(SDREngine.g_sdr);
 				}
 				else if (radiobutton_sender == radioButtonAX25)
 				{
 					m_settings.m_decodeMode = EnumDecodeMode.DECODE_AX25;
-                    Module1.SetDecodeModeAX25(Module1.g_sdr);
+                    SDREngine.SetDecodeModeAX25(SDREngine.g_sdr);
 				}
 				else if (radiobutton_sender == radioButtonNone)
 				{
 					m_settings.m_decodeMode = EnumDecodeMode.DECODE_NONE;
-                    Module1.SetDecodeModeNone(Module1.g_sdr);
+                    SDREngine.SetDecodeModeNone(SDREngine.g_sdr);
 				}
 			}
         }
@@ -1252,7 +1252,7 @@ namespace SeeDeR
         {
             uint ax25BaudRate = Convert.ToUInt32(comboBoxAX25BaudRate.SelectedItem);
             m_settings.m_ax25BaudRate = ax25BaudRate;
-            AX25Decoder* ax25_decoder = &Module1.g_sdr->ax25Decoder;
+            AX25Decoder* ax25_decoder = &SDREngine.g_sdr->ax25Decoder;
             ax25_decoder->bauddesired = (int)m_settings.m_ax25BaudRate;
             ax25_decoder->newsettings = 1;
         }
@@ -1260,7 +1260,7 @@ namespace SeeDeR
         unsafe private void comboBoxAX25Modulation_SelectedIndexChanged(object sender, EventArgs e)
         {
             m_settings.m_ax25Modulation = comboBoxAX25Modulation.SelectedItem.ToString();
-            AX25Decoder* ax25_decoder = &Module1.g_sdr->ax25Decoder;
+            AX25Decoder* ax25_decoder = &SDREngine.g_sdr->ax25Decoder;
             ax25_decoder->modulationdesired = (m_settings.m_ax25Modulation == "BPSK") ? 1 : 0;
             ax25_decoder->newsettings = 1;
         }
@@ -1269,7 +1269,7 @@ namespace SeeDeR
         {
             m_settings.m_ax25TrainingBits = (uint)trackBarAX25TrainingBits.Value;
             labelAX25TrainingBits.Text = string.Format("Training length:\r\n{0} bits", trackBarAX25TrainingBits.Value);
-            AX25Decoder* ax25_decoder = &Module1.g_sdr->ax25Decoder;
+            AX25Decoder* ax25_decoder = &SDREngine.g_sdr->ax25Decoder;
             ax25_decoder->trainingbitsdesired = (int)m_settings.m_ax25TrainingBits;
             ax25_decoder->newsettings = 1;
         }
@@ -1277,7 +1277,7 @@ namespace SeeDeR
         unsafe private void trackBarHistoryBufferSize_Scroll(object sender, EventArgs e)
         {
             labelHistoryBufferSize.Text = string.Format("{0} MB", trackBarHistoryBufferSize.Value);
-            Module1.g_sdr->historySize = trackBarHistoryBufferSize.Value;
+            SDREngine.g_sdr->historySize = trackBarHistoryBufferSize.Value;
         }
 
         private void button1_Click(object sender, EventArgs e)
@@ -1286,7 +1286,7 @@ namespace SeeDeR
             dialog.Filter = "IQ capture (*.iq)|*.iq|All files (*.*)|*.*";
             if (dialog.ShowDialog(this) == DialogResult.OK)
             {
-                Module1.SaveHistory(dialog.FileName);
+                SDREngine.SaveHistory(dialog.FileName);
             }
         }
 
@@ -1300,7 +1300,7 @@ namespace SeeDeR
             int gain = trackBarGain.Value;
             m_settings.m_gain = gain;
 			float gain_d = (float)trackBarGain.Value;
-            Module1.SetIOSourceGain(&Module1.g_sdr->ioSource, gain_d);
+            SDREngine.SetIOSourceGain(&SDREngine.g_sdr->ioSource, gain_d);
 		}
 
         private DropDownPanel dropDownPanelVisualization;
@@ -1314,19 +1314,19 @@ namespace SeeDeR
 
             if (m_settings.m_visualizationQuality == "Low")
             {
-                Module1.g_sdr->visualizationType = 0;
+                SDREngine.g_sdr->visualizationType = 0;
             }
             else if (m_settings.m_visualizationQuality == "Medium")
             {
-                Module1.g_sdr->visualizationType = 1;
+                SDREngine.g_sdr->visualizationType = 1;
             }
             else if (m_settings.m_visualizationQuality == "High")
             {
-                Module1.g_sdr->visualizationType = 2;
+                SDREngine.g_sdr->visualizationType = 2;
             }
             else if (m_settings.m_visualizationQuality == "Very High")
             {
-                Module1.g_sdr->visualizationType = 3;
+                SDREngine.g_sdr->visualizationType = 3;
             }
         }
 

@@ -44,7 +44,7 @@ internal struct SDR
 
 // The receiver engine: the SDR, its source (a capture file or the first RTL-SDR) and the worker thread that
 // reads each block, keeps the history, hands the spectrum to the displays and runs the chosen demodulator.
-internal static unsafe class Module1
+internal static unsafe class SDREngine
 {
     public static SDR* g_sdr;
     static SeeDeRForm g_form;
@@ -329,7 +329,7 @@ internal static unsafe class Module1
 
     static void assign(NativeBuffer* buf, byte* source, uint count)
     {
-        yq(buf, true, 0);
+        TidyString(buf, true, 0);
         byte* b = (byte*)buf;
         if (count >= 16)
         {
@@ -349,7 +349,7 @@ internal static unsafe class Module1
             assign(buf, p, (uint)bytes.Length - 1);
     }
 
-    public static void yq(NativeBuffer* buf, bool built, uint newsize)
+    public static void TidyString(NativeBuffer* buf, bool built, uint newsize)
     {
         byte* b = (byte*)buf;
         if (built && *(uint*)(b + 20) >= 16)
@@ -363,7 +363,7 @@ internal static unsafe class Module1
         b[newsize] = 0;
     }
 
-    public static void yn(NativeBuffer* dest, NativeBuffer* src, uint pos, uint count)
+    public static void AssignString(NativeBuffer* dest, NativeBuffer* src, uint pos, uint count)
     {
         uint size = *(uint*)((byte*)src + 16);
         assign(dest, textOf(src) + pos, Math.Min(count, size - pos));
