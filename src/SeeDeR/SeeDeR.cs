@@ -269,7 +269,7 @@ namespace SeeDeR
             this.dropDownPanel1.HeaderIconOver = null;
             this.dropDownPanel1.HeaderText = "Frequency";
             this.dropDownPanel1.HomeLocation = new System.Drawing.Point(3, -257);
-            this.dropDownPanel1.HotTrackStyleProp = SeeDeRControls.HotTrackStyle.Shadow;
+            this.dropDownPanel1.HotTrackStyle = SeeDeRControls.HotTrackStyle.Shadow;
             this.dropDownPanel1.Location = new System.Drawing.Point(3, 3);
             this.dropDownPanel1.ManageControls = false;
             this.dropDownPanel1.Moveable = false;
@@ -355,7 +355,7 @@ namespace SeeDeR
             this.dropDownPanelAudioOut.HeaderIconOver = null;
             this.dropDownPanelAudioOut.HeaderText = "Audio Out";
             this.dropDownPanelAudioOut.HomeLocation = new System.Drawing.Point(3, -145);
-            this.dropDownPanelAudioOut.HotTrackStyleProp = SeeDeRControls.HotTrackStyle.Shadow;
+            this.dropDownPanelAudioOut.HotTrackStyle = SeeDeRControls.HotTrackStyle.Shadow;
             this.dropDownPanelAudioOut.Location = new System.Drawing.Point(3, 115);
             this.dropDownPanelAudioOut.ManageControls = false;
             this.dropDownPanelAudioOut.Moveable = false;
@@ -401,7 +401,7 @@ namespace SeeDeR
             this.dropDownPanelDevice.HeaderIconOver = null;
             this.dropDownPanelDevice.HeaderText = "Device Settings";
             this.dropDownPanelDevice.HomeLocation = new System.Drawing.Point(3, -64);
-            this.dropDownPanelDevice.HotTrackStyleProp = SeeDeRControls.HotTrackStyle.Shadow;
+            this.dropDownPanelDevice.HotTrackStyle = SeeDeRControls.HotTrackStyle.Shadow;
             this.dropDownPanelDevice.Location = new System.Drawing.Point(3, 196);
             this.dropDownPanelDevice.ManageControls = false;
             this.dropDownPanelDevice.Moveable = false;
@@ -484,7 +484,7 @@ namespace SeeDeR
             this.dropDownPanelDemodulation.HeaderIconOver = null;
             this.dropDownPanelDemodulation.HeaderText = "Demodulation";
             this.dropDownPanelDemodulation.HomeLocation = new System.Drawing.Point(3, 68);
-            this.dropDownPanelDemodulation.HotTrackStyleProp = SeeDeRControls.HotTrackStyle.None;
+            this.dropDownPanelDemodulation.HotTrackStyle = SeeDeRControls.HotTrackStyle.None;
             this.dropDownPanelDemodulation.Location = new System.Drawing.Point(3, 328);
             this.dropDownPanelDemodulation.ManageControls = false;
             this.dropDownPanelDemodulation.Moveable = false;
@@ -568,7 +568,7 @@ namespace SeeDeR
             this.dropDownPanelBookmarks.HeaderIconOver = null;
             this.dropDownPanelBookmarks.HeaderText = "Bookmarks";
             this.dropDownPanelBookmarks.HomeLocation = new System.Drawing.Point(3, 174);
-            this.dropDownPanelBookmarks.HotTrackStyleProp = SeeDeRControls.HotTrackStyle.None;
+            this.dropDownPanelBookmarks.HotTrackStyle = SeeDeRControls.HotTrackStyle.None;
             this.dropDownPanelBookmarks.Location = new System.Drawing.Point(3, 434);
             this.dropDownPanelBookmarks.ManageControls = false;
             this.dropDownPanelBookmarks.Moveable = false;
@@ -621,7 +621,7 @@ namespace SeeDeR
             this.dropDownPanelVisualization.HeaderIconOver = null;
             this.dropDownPanelVisualization.HeaderText = "Visualization";
             this.dropDownPanelVisualization.HomeLocation = new System.Drawing.Point(3, 280);
-            this.dropDownPanelVisualization.HotTrackStyleProp = SeeDeRControls.HotTrackStyle.None;
+            this.dropDownPanelVisualization.HotTrackStyle = SeeDeRControls.HotTrackStyle.None;
             this.dropDownPanelVisualization.Location = new System.Drawing.Point(3, 540);
             this.dropDownPanelVisualization.ManageControls = false;
             this.dropDownPanelVisualization.Moveable = false;
@@ -669,7 +669,7 @@ namespace SeeDeR
             this.dropDownPanelDebug.HeaderIconOver = null;
             this.dropDownPanelDebug.HeaderText = "Debug";
             this.dropDownPanelDebug.HomeLocation = new System.Drawing.Point(3, 386);
-            this.dropDownPanelDebug.HotTrackStyleProp = SeeDeRControls.HotTrackStyle.None;
+            this.dropDownPanelDebug.HotTrackStyle = SeeDeRControls.HotTrackStyle.None;
             this.dropDownPanelDebug.Location = new System.Drawing.Point(3, 646);
             this.dropDownPanelDebug.ManageControls = false;
             this.dropDownPanelDebug.Moveable = false;
@@ -729,7 +729,7 @@ namespace SeeDeR
             this.dropDownPanelAX25.HeaderIconOver = null;
             this.dropDownPanelAX25.HeaderText = "AX.25 Settings";
             this.dropDownPanelAX25.HomeLocation = new System.Drawing.Point(3, 492);
-            this.dropDownPanelAX25.HotTrackStyleProp = SeeDeRControls.HotTrackStyle.None;
+            this.dropDownPanelAX25.HotTrackStyle = SeeDeRControls.HotTrackStyle.None;
             this.dropDownPanelAX25.Location = new System.Drawing.Point(3, 752);
             this.dropDownPanelAX25.ManageControls = false;
             this.dropDownPanelAX25.Moveable = false;

@@ -36,7 +36,7 @@ namespace SeeDeRControls
         public Image HeaderIconOver { get; set; }
         public string HeaderText { get; set; }
         public Point HomeLocation { get; set; }
-        public HotTrackStyle HotTrackStyleProp { get; set; }
+        public HotTrackStyle HotTrackStyle { get; set; }
         public bool ManageControls { get; set; }
         public bool Moveable { get; set; }
         public bool RoundedCorners { get; set; }
@@ -113,7 +113,7 @@ namespace SeeDeRControls
 
         void setHot(bool hot)
         {
-            if (hot != m_hot && HotTrackStyleProp == HotTrackStyle.Shadow)
+            if (hot != m_hot && HotTrackStyle == HotTrackStyle.Shadow)
             {
                 m_hot = hot;
                 Invalidate(new Rectangle(0, 0, Width, HeaderHeight));
