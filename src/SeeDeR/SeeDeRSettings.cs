@@ -1,8 +1,5 @@
 using System;
 using Microsoft.Win32;
-using System.Windows.Forms;
-using System.IO.Ports;
-using System.Runtime.InteropServices;
 
 namespace SeeDeR
 {
@@ -50,21 +47,10 @@ namespace SeeDeR
             m_seederSettings.SetValue("AX25BaudRate", (int)m_ax25BaudRate);
             m_seederSettings.SetValue("AX25Modulation", m_ax25Modulation);
             m_seederSettings.SetValue("AX25TrainingBits", (int)m_ax25TrainingBits);
-            int agcFlag;
-            if (!(m_useAGC))
-            {
-                agcFlag = 0;
-            }
-            else
-            {
-                agcFlag = 1;
-            }
-            int useAGC = agcFlag;
-            m_seederSettings.SetValue("UseAGC", useAGC);
+            m_seederSettings.SetValue("UseAGC", m_useAGC ? 1 : 0);
             m_seederSettings.SetValue("Gain", m_gain);
             m_seederSettings.SetValue("VisualizationQuality", m_visualizationQuality);
             m_seederSettings.Close();
-            return;
         }
         public uint CenterFrequency
         {
@@ -75,7 +61,6 @@ namespace SeeDeR
             set
             {
                 m_centerFreq = value;
-                return;
             }
         }
 
@@ -88,7 +73,6 @@ namespace SeeDeR
             set
             {
                 m_tuningFreq = value;
-                return;
             }
         }
 
@@ -101,7 +85,6 @@ namespace SeeDeR
             set
             {
                 m_sampleRate = value;
-                return;
             }
         }
 
@@ -114,7 +97,6 @@ namespace SeeDeR
             set
             {
                 m_decodeMode = value;
-                return;
             }
         }
 
@@ -127,7 +109,6 @@ namespace SeeDeR
             set
             {
                 m_bookmarks = value;
-                return;
             }
         }
 
@@ -140,7 +121,6 @@ namespace SeeDeR
             set
             {
                 m_volume = value;
-                return;
             }
         }
 
@@ -153,7 +133,6 @@ namespace SeeDeR
             set
             {
                 m_ax25BaudRate = value;
-                return;
             }
         }
 
@@ -166,7 +145,6 @@ namespace SeeDeR
             set
             {
                 m_ax25Modulation = value;
-                return;
             }
         }
 
@@ -179,22 +157,18 @@ namespace SeeDeR
             set
             {
                 m_ax25TrainingBits = value;
-                return;
             }
         }
 
         public bool UseAGC
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return m_useAGC;
             }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 m_useAGC = value;
-                return;
             }
         }
 
@@ -207,7 +181,6 @@ namespace SeeDeR
             set
             {
                 m_gain = value;
-                return;
             }
         }
 
@@ -220,24 +193,21 @@ namespace SeeDeR
             set
             {
                 m_visualizationQuality = value;
-                return;
             }
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
                 SaveSettings();
             }
-            return;
         }
 
         public void Dispose()
         {
             Dispose(true);
             GC.SuppressFinalize(this);
-            return;
         }
     }
 }
