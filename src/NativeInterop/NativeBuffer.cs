@@ -11,7 +11,7 @@ namespace NativeInterop
             *(int*)((IntPtr)destination + 16) = 0;
             *(int*)((IntPtr)destination + 20) = 0;
             SDREngine.TidyString(destination, false, 0);
-            SDREngine.AssignString(destination, source, 0, (uint)0xffffffff);
+            SDREngine.AssignString(destination, source, 0, 0xffffffff);
         }
 
         public static unsafe void Release(NativeBuffer* buffer)

@@ -1021,16 +1021,12 @@ namespace SeeDeR
 
         private void numericUpDownFreq_ValueChanged(object sender, EventArgs e)
         {
-            decimal decimal_value = numericUpDownFreq.Value;
-            uint freq = decimal.ToUInt32(decimal_value);
-            setTuningFrequency(this, freq);
+            setTuningFrequency(this, decimal.ToUInt32(numericUpDownFreq.Value));
         }
 
         private void numericUpDownCenterFreq_ValueChanged(object sender, EventArgs e)
         {
-            decimal decimal_value = numericUpDownCenterFreq.Value;
-            uint freq = decimal.ToUInt32(decimal_value);
-            setCenterFrequency(this, freq);
+            setCenterFrequency(this, decimal.ToUInt32(numericUpDownCenterFreq.Value));
         }
 
         private void comboBoxSampleRate_SelectedIndexChanged(object sender, EventArgs e)
@@ -1100,8 +1096,7 @@ namespace SeeDeR
             }
             else
             {
-                decimal dec = new decimal(freq);
-                numericUpDownCenterFreq.Value = dec;
+                numericUpDownCenterFreq.Value = freq;
             }
         }
 
@@ -1116,8 +1111,7 @@ namespace SeeDeR
 			}
 			else
 			{
-				decimal dec = new decimal(freq);
-				numericUpDownFreq.Value = dec;
+				numericUpDownFreq.Value = freq;
 			}
 		}
 
@@ -1172,11 +1166,8 @@ namespace SeeDeR
 
         public unsafe void trackBarVolume_Scroll(object sender, EventArgs e)
         {
-            uint value;
-            value = (uint)trackBarVolume.Value;
-            m_settings.m_volume = value;
-            float sfloat = trackBarVolume.Value * 0.01f;
-            SDREngine.g_sdr->volume = sfloat;
+            m_settings.m_volume = (uint)trackBarVolume.Value;
+            SDREngine.g_sdr->volume = trackBarVolume.Value * 0.01f;
 
             labelVolumeText.Text = string.Format("Volume ({0}%):", trackBarVolume.Value);
         }
@@ -1228,14 +1219,8 @@ namespace SeeDeR
         public void buttonAddBookmark_Click(object sender, EventArgs e)
         {
             Bookmark bookmark = new Bookmark();
-            {
-                decimal tuning_frequency = numericUpDownFreq.Value;
-                bookmark.tuningFrequency = decimal.ToUInt32(tuning_frequency);
-            }
-            {
-                decimal center_frequency = numericUpDownCenterFreq.Value;
-                bookmark.centerFrequency = decimal.ToUInt32(center_frequency);
-            }
+            bookmark.tuningFrequency = decimal.ToUInt32(numericUpDownFreq.Value);
+            bookmark.centerFrequency = decimal.ToUInt32(numericUpDownCenterFreq.Value);
             bookmark.decodeMode = getDecodeMode();
 			bookmark.ax25BitRate = Convert.ToUInt32(comboBoxAX25BaudRate.SelectedItem);
 			bookmark.ax25Modulation = comboBoxAX25Modulation.SelectedItem.ToString();
@@ -1250,8 +1235,7 @@ namespace SeeDeR
 
         unsafe private void comboBoxAX25BaudRate_SelectedIndexChanged(object sender, EventArgs e)
         {
-            uint ax25BaudRate = Convert.ToUInt32(comboBoxAX25BaudRate.SelectedItem);
-            m_settings.m_ax25BaudRate = ax25BaudRate;
+            m_settings.m_ax25BaudRate = Convert.ToUInt32(comboBoxAX25BaudRate.SelectedItem);
             AX25Decoder* ax25_decoder = &SDREngine.g_sdr->ax25Decoder;
             ax25_decoder->bauddesired = (int)m_settings.m_ax25BaudRate;
             ax25_decoder->newsettings = 1;
@@ -1297,10 +1281,8 @@ namespace SeeDeR
 
 		unsafe private void trackBarGain_Scroll(object sender, EventArgs e)
         {
-            int gain = trackBarGain.Value;
-            m_settings.m_gain = gain;
-			float gain_d = (float)trackBarGain.Value;
-            SDREngine.SetIOSourceGain(&SDREngine.g_sdr->ioSource, gain_d);
+            m_settings.m_gain = trackBarGain.Value;
+            SDREngine.SetIOSourceGain(&SDREngine.g_sdr->ioSource, trackBarGain.Value);
 		}
 
         private DropDownPanel dropDownPanelVisualization;
@@ -1309,8 +1291,7 @@ namespace SeeDeR
 
         unsafe private void comboBoxVisualizationQuality_SelectedIndexChanged(object sender, EventArgs e)
         {
-            string str = comboBoxVisualizationQuality.SelectedItem as string;
-            m_settings.m_visualizationQuality = str;
+            m_settings.m_visualizationQuality = comboBoxVisualizationQuality.SelectedItem as string;
 
             if (m_settings.m_visualizationQuality == "Low")
             {
@@ -1356,8 +1337,7 @@ namespace SeeDeR
                     if (components != null)
                         components.Dispose();
 
-                    string bookmarks = m_bookmarkManager.getBookmarkString();
-                    m_settings.m_bookmarks = bookmarks;
+                    m_settings.m_bookmarks = m_bookmarkManager.getBookmarkString();
 
                     if (m_settings != null)
                         m_settings.Dispose();
