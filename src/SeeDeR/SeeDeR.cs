@@ -53,7 +53,7 @@ namespace SeeDeR
         private RadioButton radioButtonNone;
         private BookmarkManager m_bookmarkManager;
         private DropDownPanel dropDownPanelDebug;
-        private Button button1;
+        private Button buttonSaveHistory;
         private TrackBar trackBarHistoryBufferSize;
         private Label labelHistoryBufferSize;
         private CheckBox checkBoxUseAGC;
@@ -155,7 +155,7 @@ namespace SeeDeR
             this.comboBoxVisualizationQuality = new System.Windows.Forms.ComboBox();
             this.label5 = new System.Windows.Forms.Label();
             this.dropDownPanelDebug = new SeeDeRControls.DropDownPanel();
-            this.button1 = new System.Windows.Forms.Button();
+            this.buttonSaveHistory = new System.Windows.Forms.Button();
             this.trackBarHistoryBufferSize = new System.Windows.Forms.TrackBar();
             this.labelHistoryBufferSize = new System.Windows.Forms.Label();
             this.dropDownPanelAX25 = new SeeDeRControls.DropDownPanel();
@@ -455,7 +455,7 @@ namespace SeeDeR
             this.checkBoxUseAGC.TabIndex = 4;
             this.checkBoxUseAGC.Text = "AGC";
             this.checkBoxUseAGC.UseVisualStyleBackColor = true;
-            this.checkBoxUseAGC.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
+            this.checkBoxUseAGC.CheckedChanged += new System.EventHandler(this.checkBoxUseAGC_CheckedChanged);
             // 
             // label3
             // 
@@ -657,7 +657,7 @@ namespace SeeDeR
             // dropDownPanelDebug
             // 
             this.dropDownPanelDebug.AutoCollapseDelay = -1;
-            this.dropDownPanelDebug.Controls.Add(this.button1);
+            this.dropDownPanelDebug.Controls.Add(this.buttonSaveHistory);
             this.dropDownPanelDebug.Controls.Add(this.trackBarHistoryBufferSize);
             this.dropDownPanelDebug.Controls.Add(this.labelHistoryBufferSize);
             this.dropDownPanelDebug.EnableHeaderMenu = true;
@@ -678,15 +678,15 @@ namespace SeeDeR
             this.dropDownPanelDebug.Size = new System.Drawing.Size(273, 100);
             this.dropDownPanelDebug.TabIndex = 6;
             // 
-            // button1
+            // buttonSaveHistory
             // 
-            this.button1.Location = new System.Drawing.Point(3, 24);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(98, 23);
-            this.button1.TabIndex = 1;
-            this.button1.Text = "Save History...";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.buttonSaveHistory.Location = new System.Drawing.Point(3, 24);
+            this.buttonSaveHistory.Name = "buttonSaveHistory";
+            this.buttonSaveHistory.Size = new System.Drawing.Size(98, 23);
+            this.buttonSaveHistory.TabIndex = 1;
+            this.buttonSaveHistory.Text = "Save History...";
+            this.buttonSaveHistory.UseVisualStyleBackColor = true;
+            this.buttonSaveHistory.Click += new System.EventHandler(this.buttonSaveHistory_Click);
             // 
             // trackBarHistoryBufferSize
             // 
@@ -1264,7 +1264,7 @@ namespace SeeDeR
             SDREngine.g_sdr->historySize = trackBarHistoryBufferSize.Value;
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void buttonSaveHistory_Click(object sender, EventArgs e)
         {
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = "IQ capture (*.iq)|*.iq|All files (*.*)|*.*";
@@ -1274,7 +1274,7 @@ namespace SeeDeR
             }
         }
 
-        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        private void checkBoxUseAGC_CheckedChanged(object sender, EventArgs e)
         {
             setUseAGC(this, checkBoxUseAGC.Checked);
         }
